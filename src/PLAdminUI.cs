@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using System;
-using UnityEngine.Advertisements;
 
 /// <summary>
 /// Admin screen with a button that claims the weekly reward from the server.

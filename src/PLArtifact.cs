@@ -64,7 +64,7 @@ public class PLArtifact : MonoBehaviour
         float fTotalDiscount = 0;
         for (int i = 0; i < TGArtifactTable.Instance.m_Artifacts.Count; ++i)
         {
-            if (TGArtifactTable.Instance.m_Artifacts[i].Effect == Enums.ArtifactEffect.BaseCampUpgradeMinus)
+            if (TGArtifactTable.Instance.m_Artifacts[i].Effect == Enums.ArtifactEffect.BasecampUpgradeMinus)
             {
                 // Level 0 would index Levelups[-1].
                 if (ArtifactLevel[i] == 0)

@@ -25,7 +25,7 @@ public class PLBattleMain : MonoBehaviour
     List<int> EnemyBuildingLevel = new List<int>();
     List<int> EnemyArtifactLevel = new List<int>();
 
-    protected static WeakReference s_Instance = new WeakReference(null);
+    protected static System.WeakReference s_Instance = new System.WeakReference(null);
     public static PLBattleMain Instance
     {
         get { return (PLBattleMain)s_Instance.Target; }
@@ -170,19 +170,14 @@ public class PLBattleMain : MonoBehaviour
     }
 
     /// <summary>
-    /// The camp index is floor(log10(PlanetLevel)), taken from PLData, so a level of 250 gives camp
-    /// 2. The pulse scales relative to camp 0's stored scale.
+    /// Pulses the enemy camp that Start shows, relative to that camp's own stored scale.
     /// </summary>
     IEnumerator BaseCampClick()
     {
-        double PlantLevel = PLData.Instance.PlanetLevel;
-
-        long BaseCampLevel = (long)System.Math.Log10(PlantLevel);
-
-        int intLevel = (int)BaseCampLevel;
-        TweenScale.Begin(BaseCamp[intLevel], 0.1f, BaseCampScale[0] * 1.1f).animationCurve = PLData.Instance.PopupCurve;
+        int intLevel = PLUtil.GetBaseCampIndex(EnemyPlanetLevel);
+        TweenScale.Begin(BaseCamp[intLevel], 0.1f, BaseCampScale[intLevel] * 1.1f).animationCurve = PLData.Instance.PopupCurve;
         yield return new WaitForSeconds(0.1f);
-        TweenScale.Begin(BaseCamp[intLevel], 0.1f, BaseCampScale[0]).animationCurve = PLData.Instance.PopupCurve;
+        TweenScale.Begin(BaseCamp[intLevel], 0.1f, BaseCampScale[intLevel]).animationCurve = PLData.Instance.PopupCurve;
 
         yield break;
     }

@@ -447,7 +447,7 @@ public class PLBattleUI : MonoBehaviour
 
     private void OnResponseEndBattle(bool Success, JsonData Recv)
     {
-        if(Success && Recv.HasValue("userData"))
+        if(Success && Recv.ContainsKey("userData"))
         {
             Result = JsonMapper.ToObject((string)Recv["userData"]);
             if (Recv["rank"] == null)
@@ -478,37 +478,11 @@ public class PLBattleUI : MonoBehaviour
         TGWWW.Instance.RequestHttp(new TGPacketStartBattle(IsAuto), OnResponseStartBattle, false);
     }
 
-	IEnumerator ShowGainEffect(double InGain)
-	{
-        GameObject GainObject = GameObject.Instantiate(GainPrefab) as GameObject;
-		GainObject.GetComponent<UILabel>().text = PLUtil.GetABCString(InGain);
-
-        Vector3 BaseCampPos = PLBattleMain.Instance.PlanetObject.transform.localPosition;
-        Vector3 BaseCampUIPos = PLBattleMain.Instance.MainCamera.WorldToScreenPoint(BaseCampPos) - new Vector3(Screen.width / 2.0f, Screen.height / 2.0f);
-
-        float Aspect = 2048.0f / Screen.height;
-        Vector3 StartPos = BaseCampUIPos*Aspect;
-
-        GainObject.transform.parent = CenterRoot.transform;
-        GainObject.transform.localPosition = StartPos;
-        GainObject.transform.localScale = Vector3.one * 2.0f;
-
-        TweenScale tween = TweenScale.Begin(GainObject, 0.3f, Vector3.one);
-        tween.ignoreTimeScale = false;
-        TweenAlpha gainalpha = TweenAlpha.Begin(GainObject, UpTime, 0.0f, 0.0f);
-        gainalpha.ignoreTimeScale = false;
-        TweenPosition post = TweenPosition.Begin(GainObject, UpTime, StartPos + new Vector3(0, Height, 0));
-        post.ignoreTimeScale = false;
-
-        yield return new WaitForSeconds(UpTime);
-        Destroy(GainObject);
-    }
-
     void OnResponseStartBattle(bool Success, JsonData Recv)
     {
         IsRequestStartBattle = false;
 
-        if(Success && Recv.HasValue("userData"))
+        if(Success && Recv.ContainsKey("userData"))
         {
             JsonData UserData = JsonMapper.ToObject((string)Recv["userData"]);
 
@@ -545,7 +519,7 @@ public class PLBattleUI : MonoBehaviour
     {
         if(Success == true)
         {
-            if(Recv.HasValue("userData"))
+            if(Recv.ContainsKey("userData"))
             {
                 JsonData UserData = JsonMapper.ToObject((string)Recv["userData"]);
 
@@ -554,7 +528,7 @@ public class PLBattleUI : MonoBehaviour
                 PLData.Instance.BattleUpdateTime = DateTime.Parse((string)UserData["update_time"]);
             }
 
-            if(Recv.HasValue("target"))
+            if(Recv.ContainsKey("target"))
             {
                 StartCoroutine(LoadBattleScene((string)Recv["target"], (string)Recv["targetBuilding"], (string)Recv["targetArtifact"]));
             }
@@ -570,7 +544,7 @@ public class PLBattleUI : MonoBehaviour
     {
         if(Success)
         {
-            if(Recv.HasValue("userData"))
+            if(Recv.ContainsKey("userData"))
             {
                 JsonData UserData = JsonMapper.ToObject((string)Recv["userData"]);
                 PLData.Instance.PlanetCristal = (int)UserData["stone"];
@@ -578,7 +552,7 @@ public class PLBattleUI : MonoBehaviour
                 PLData.Instance.BattleUpdateTime = DateTime.Parse((string)UserData["update_time"]);
             }
 
-            if(Recv.HasValue("target"))
+            if(Recv.ContainsKey("target"))
             {
                 StartCoroutine(LoadBattleScene((string)Recv["target"], (string)Recv["targetBuilding"], (string)Recv["targetArtifact"]));
             }
@@ -605,7 +579,7 @@ public class PLBattleUI : MonoBehaviour
             return;
 
         EnemyHP -= AttackPower;
-        StartCoroutine(ShowGainEffect(AttackPower));
+        StartCoroutine(PLUtil.ShowGainEffect(GainPrefab, CenterRoot, PLBattleMain.Instance.PlanetObject, PLBattleMain.Instance.MainCamera, AttackPower, UpTime, Height));
 
         PLCameraShake.Instance.StartCameraShake();
 

@@ -15,7 +15,7 @@ public class PLFacebook : MonoBehaviour
     private void OnResponseGetFacebookReward(bool Success, JsonData Recv)
     {
         // get data 
-        if(Success == true && Recv.HasValue("userData"))
+        if(Success == true && Recv.ContainsKey("userData"))
         {
             JsonData UserData = JsonMapper.ToObject((string)Recv["userData"]);
             PLData.Instance.PlanetCristal = (long)UserData["stone"];

@@ -117,3 +117,10 @@ public class planetIDs
     // ID OF THE LEADERBORAD
     public const string LBUserRanking = "CgkI3vqWn9IOEAIQBw";
 }
+
+// Saved in PlayerPrefs under each achievement id; an unset key reads 0, so LOCK is 0.
+public enum GPGSAchievementState
+{
+    LOCK = 0,
+    UNLOCK = 1,
+}

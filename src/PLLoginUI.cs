@@ -173,7 +173,7 @@ public class PLLoginUI : MonoBehaviour
 	// ================================================================================================================
 	public void OnResponseCreate(bool Success, JsonData Recv)
 	{
-		if (Success && Recv.HasValue("authkey"))
+		if (Success && Recv.ContainsKey("authkey"))
 		{
 			PLData.Instance.AuthKey = (string)Recv["authkey"];
 			PLData.Instance.SID = (string)Recv["sid"];
@@ -191,7 +191,7 @@ public class PLLoginUI : MonoBehaviour
 	{
 		if (Success)
 		{
-			if (Recv.HasValue("userData"))
+			if (Recv.ContainsKey("userData"))
 			{
 				JsonData userData = JsonMapper.ToObject((string)Recv["userData"]);
 				JsonData buildingData = JsonMapper.ToObject((string)Recv["buildingData"]);
@@ -311,7 +311,7 @@ public class PLLoginUI : MonoBehaviour
 			AccountList.Clear();
 			UserList.Clear();
 
-			if (Recv.HasValue("userlists"))
+			if (Recv.ContainsKey("userlists"))
 			{
 				JsonData userLists = JsonMapper.ToObject(Recv["userlists"].ToString());
 				
@@ -348,7 +348,7 @@ public class PLLoginUI : MonoBehaviour
 		{
 			int index = TGMagicshopTable.Instance.m_MagicShops[i].Index;
 			
-			if (InTimeData.HasValue("shop" + index.ToString("00")))
+			if (InTimeData.ContainsKey("shop" + index.ToString("00")))
 			{
 				DateTime serverTime = DateTime.Parse((string)InTimeData["shop" + index.ToString("00")]);
 				DateTime nowTime = DateTime.Now;

@@ -167,11 +167,10 @@ public class PLObjectMain : MonoBehaviour {
 	IEnumerator BaseCampClick()
 	{
 	
-		// Both steps use the first camp's saved scale, whichever camp is active: it grows to 1.1
-		// times, then shrinks back.
-		TweenScale.Begin(  BaseCamp[PLUtil.GetBaseCampIndex( PLData.Instance.PlanetLevel )] , 0.1f, BaseCampScale[0] * 1.1f ).animationCurve = PLData.Instance.PopupCurve;
+		// The active camp grows to 1.1 times its own saved scale, then shrinks back to it.
+		TweenScale.Begin(  BaseCamp[PLUtil.GetBaseCampIndex( PLData.Instance.PlanetLevel )] , 0.1f, BaseCampScale[PLUtil.GetBaseCampIndex( PLData.Instance.PlanetLevel )] * 1.1f ).animationCurve = PLData.Instance.PopupCurve;
 		yield return new WaitForSeconds( 0.1f );
-		TweenScale.Begin(  BaseCamp[PLUtil.GetBaseCampIndex( PLData.Instance.PlanetLevel )] , 0.1f, BaseCampScale[0] ).animationCurve = PLData.Instance.PopupCurve;
+		TweenScale.Begin(  BaseCamp[PLUtil.GetBaseCampIndex( PLData.Instance.PlanetLevel )] , 0.1f, BaseCampScale[PLUtil.GetBaseCampIndex( PLData.Instance.PlanetLevel )] ).animationCurve = PLData.Instance.PopupCurve;
 
 	}
 

@@ -46,6 +46,7 @@ public class PLTouching : MonoBehaviour  {
 
 		//보여야할 항목이 보여지도록 한다.
 		PLObjectMain.Instance.PlayBaseCamp();
+		StartCoroutine( ShotEffect( InPos ) );
 		
 		//터치 획득 표시
 		PLMainUI.Instance.CreateGainEffect( calcedTouch );

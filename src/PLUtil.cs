@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class PLUtil : MonoBehaviour {
 
@@ -63,6 +64,36 @@ public class PLUtil : MonoBehaviour {
 	}
 
 
+
+	/// <summary>
+	/// Shows InGain on a label over the planet that shrinks in, rises by InHeight and fades out over
+	/// InUpTime, then is destroyed.
+	/// </summary>
+	public static IEnumerator ShowGainEffect( GameObject InGainPrefab, GameObject InCenterRoot, GameObject InPlanetObject, Camera InCamera, double InGain, float InUpTime, float InHeight )
+	{
+        GameObject GainObject = GameObject.Instantiate(InGainPrefab) as GameObject;
+		GainObject.GetComponent<UILabel>().text = PLUtil.GetABCString(InGain);
+
+        Vector3 BaseCampPos = InPlanetObject.transform.localPosition;
+        Vector3 BaseCampUIPos = InCamera.WorldToScreenPoint(BaseCampPos) - new Vector3(Screen.width / 2.0f, Screen.height / 2.0f);
+
+        float Aspect = 2048.0f / Screen.height;
+        Vector3 StartPos = BaseCampUIPos*Aspect;
+
+        GainObject.transform.parent = InCenterRoot.transform;
+        GainObject.transform.localPosition = StartPos;
+        GainObject.transform.localScale = Vector3.one * 2.0f;
+
+        TweenScale tween = TweenScale.Begin(GainObject, 0.3f, Vector3.one);
+        tween.ignoreTimeScale = false;
+        TweenAlpha gainalpha = TweenAlpha.Begin(GainObject, InUpTime, 0.0f, 0.0f);
+        gainalpha.ignoreTimeScale = false;
+        TweenPosition post = TweenPosition.Begin(GainObject, InUpTime, StartPos + new Vector3(0, InHeight, 0));
+        post.ignoreTimeScale = false;
+
+        yield return new WaitForSeconds(InUpTime);
+        Destroy(GainObject);
+    }
 
 	public static string FormatTimeSpan(System.TimeSpan span)
 	{
