@@ -74,7 +74,9 @@ public static class Host
 		Engine.RegisterScene("Login", Scenes.BuildLogin);
 		Engine.RegisterScene("Main", Scenes.BuildMain);
 		Engine.RegisterScene("Battle", Scenes.BuildBattle);
+		// The first frame loads Login, the second runs its Start.
 		SceneManager.LoadScene("Login");
+		Frame();
 		Frame();
 	}
 

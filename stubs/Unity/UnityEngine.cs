@@ -475,11 +475,12 @@ namespace UnityEngine
 
 		public static Object Load(string InPath)
 		{
+			string path = Path.Combine(Engine.ResourcesPath, InPath);
 			Object asset;
-			if (!s_Loaded.TryGetValue(InPath, out asset))
+			if (!s_Loaded.TryGetValue(path, out asset))
 			{
-				asset = LoadFile(Path.Combine(Engine.ResourcesPath, InPath));
-				s_Loaded[InPath] = asset;
+				asset = LoadFile(path);
+				s_Loaded[path] = asset;
 			}
 			return asset;
 		}
@@ -593,7 +594,8 @@ namespace UnityEngine
 		/// </summary>
 		public static void Reset()
 		{
-			s_Objects.Clear();
+			foreach (GameObject go in s_Objects.ToArray())
+				DestroyNow(go);
 			s_PendingDestroy.Clear();
 			s_Coroutines.Clear();
 			s_KeysDown.Clear();
