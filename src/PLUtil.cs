@@ -43,8 +43,9 @@ public class PLUtil : MonoBehaviour {
 			int start = (int)'A';
 			char postfix = (char)(start + counter - 1);
 
-			// The fraction is cut to three digits, not rounded.
-			return ((int)InDouble).ToString() + "." + ((int)((InDouble - (int)InDouble) * 1000)).ToString("000") + postfix;
+			// The fraction is cut to three digits, not rounded; the tiny addend keeps float error
+			// from cutting 2.340 to 2.339.
+			return ((int)InDouble).ToString() + "." + ((int)((InDouble - (int)InDouble) * 1000 + 1e-9)).ToString("000") + postfix;
 		}
 	}
 
