@@ -166,19 +166,23 @@ public static class Host
 		MemberInfo member = type.GetMember(InMember, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
 			.FirstOrDefault(m => !(m is MethodInfo method) || method.GetParameters().Length == InArgs.Length);
 		PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static);
-		object target = instance == null ? null : instance.GetValue(null);
+		// A destroyed Instance, from a scene that has gone, is no instance.
+		UnityEngine.Object target = instance == null ? null : instance.GetValue(null) as UnityEngine.Object;
+		bool isStatic = member is MethodInfo m1 ? m1.IsStatic : member is FieldInfo f1 ? f1.IsStatic : member is PropertyInfo p1 && p1.GetMethod.IsStatic;
+		if (member != null && !isStatic && target == null)
+			return "no " + InType + ".Instance in this scene";
 		try
 		{
 			switch (member)
 			{
 				case MethodInfo method:
 					object[] args = method.GetParameters().Select((p, i) => TypeDescriptor.GetConverter(p.ParameterType).ConvertFromInvariantString(InArgs[i])).ToArray();
-					object result = method.Invoke(method.IsStatic ? null : target, args);
+					object result = method.Invoke(isStatic ? null : target, args);
 					return method.ReturnType == typeof(void) ? "done" : Format(result);
 				case FieldInfo field:
-					return Format(field.GetValue(field.IsStatic ? null : target));
+					return Format(field.GetValue(isStatic ? null : target));
 				case PropertyInfo property:
-					return Format(property.GetValue(property.GetMethod.IsStatic ? null : target));
+					return Format(property.GetValue(isStatic ? null : target));
 			}
 		}
 		catch (TargetInvocationException e)

@@ -171,7 +171,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool InIncludeInactive) { return m_GameObject.GetComponentsInChildren<T>(InIncludeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string InMethodName, object InValue = null) { m_GameObject.SendMessage(InMethodName, InValue); }
 	}
 
 	public class Transform : Component
@@ -273,8 +272,8 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		public int state { get; private set; } = -1;
-		public void Play(int InStateNameHash) { state = InStateNameHash; }
+		// Nothing is animated here.
+		public void Play(int InStateNameHash) {}
 	}
 
 	public class AudioSource : Behaviour
@@ -383,8 +382,10 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
+		// Saved settings are written when the game quits, as in Unity.
 		public static void Quit()
 		{
+			PlayerPrefs.Save();
 			Debug.Log("Application.Quit");
 			Engine.QuitRequested = true;
 		}
@@ -536,7 +537,6 @@ namespace UnityEngine
 
 		public string text { get; private set; } = string.Empty;
 		public string error { get; private set; }
-		public bool isDone { get { return m_Done; } }
 		public override bool keepWaiting { get { return !m_Done; } }
 
 		public WWW(string InURL, WWWForm InForm)
@@ -812,7 +812,6 @@ namespace UnityEngine
 					InRoutine.m_Done = true;
 				else if (InRoutine.m_Wait is WaitForSeconds ? Time.time < InRoutine.m_WaitUntil
 					: InRoutine.m_Wait is CustomYieldInstruction custom ? custom.keepWaiting
-					: InRoutine.m_Wait is Coroutine inner ? !inner.m_Done
 					: s_Frame <= InRoutine.m_WaitFrame)
 					return;
 				else
