@@ -256,10 +256,16 @@ public class RuleTests
 		Host.Frame();
 
 		// The shown camp is the enemy's (level 3: Elec_01); it pulses from its own size.
-		Game.Run("send PLBattleMain PlayBaseCamp", "wait 0.05");
-		Assert.True(Game.Find("Elec_01").transform.localScale.x > 1.26f);
-		Game.Run("wait 0.3");
-		Assert.Equal(1.25f, Game.Find("Elec_01").transform.localScale.x, 3);
+		Transform camp = Game.Find("Elec_01").transform;
+		float largest = 0.0f;
+		Game.Run("send PLBattleMain PlayBaseCamp");
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 0.4;)
+		{
+			largest = Math.Max(largest, camp.localScale.x);
+			Host.Frame();
+		}
+		Assert.True(largest > 1.26f);
+		Assert.Equal(1.25f, camp.localScale.x, 3);
 
 		Game.Run("click Attack_Button");
 		Game.Until(() => Game.Label("LabelBattleCount") == "1");
