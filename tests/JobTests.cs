@@ -292,6 +292,25 @@ public class JobTests
 	}
 
 	[Fact]
+	public void APaidMagicItemComesBackAtTheNextLoginAndTapsByItself()
+	{
+		string prefs = Game.NewPlayer("Tapper");
+		StandInStore.PayNext("receipt-2");
+		Game.Run("send PLInAppPurchaser BuyProductID auto_tapper");
+		Game.Until(() => StandInStore.Confirmed.Count > 0 && StandInStore.Confirmed.Last().definition.id == "auto_tapper");
+
+		Game.Boot(Game.NewDevice(), prefs);
+		Game.Until(() => Game.Scene == "Main" && PLData.Instance.IsLogin);
+		float remain = PLMagicShop.Instance.GetRunningItem(3).RemainTime - Time.realtimeSinceStartup;
+		Assert.InRange(remain, 25, 30);
+		Assert.True(PLMagicShop.Instance.IsAutoClick());
+		double before = PLData.Instance.PlanetRes;
+		Game.Run("wait 1");
+		// Buildings alone add about one tap's worth a second.
+		Assert.True(PLData.Instance.PlanetRes - before > 50);
+	}
+
+	[Fact]
 	public void TheWeeklyRewardEndsInTheDoneMessage()
 	{
 		Game.NewPlayer("Weekly");
