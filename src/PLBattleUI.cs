@@ -262,7 +262,7 @@ public class PLBattleUI : MonoBehaviour
 
             OnClick();
             yield return new WaitForSeconds(0.1f);
-            AccumTime += Time.deltaTime;
+            AccumTime += 0.1f;
         }
     }
 
@@ -459,6 +459,10 @@ public class PLBattleUI : MonoBehaviour
             PLData.Instance.PlanetRes += AddResource;
 
             IsGetResult = true;
+        }
+        else
+        {
+            OnGoMain();
         }
     }    
 

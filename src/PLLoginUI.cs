@@ -208,6 +208,12 @@ public class PLLoginUI : MonoBehaviour
 
 			SceneManager.LoadScene("Main", LoadSceneMode.Single);
 		}
+		else
+		{
+			// A rejected or failed login drops the key, so the login panel can create or pick again.
+			PLData.Instance.AuthKey = string.Empty;
+			PLUtil.GetChild(transform, "LoginRoot").SetActive(true);
+		}
 	}
 
 	// ================================================================================================================

@@ -34,7 +34,8 @@ public class PLMsgBox : MonoBehaviour {
 	public void ShowMsg( string InMsg, MsgBoxType InType, PLMsgBox.ButtonDelegate InYesDelegate = null, PLMsgBox.ButtonDelegate InNoDelegate = null )
 	{
 		// These three server error keys also mark the auth key as failed; a hack check error
-		// closes the app after five seconds whatever the player presses.
+		// closes the app after five seconds whatever the player presses: the manager runs the
+		// timer, as a press destroys this box.
 		if( InMsg == "ERR_CANT_CONNECT_SERVER" )
 		{
 			TGWWW.Instance.AuthKeyFailed = true;
@@ -49,7 +50,7 @@ public class PLMsgBox : MonoBehaviour {
 		if( InMsg == "ERR_CHECK_HACK" )
 		{
 			TGWWW.Instance.AuthKeyFailed = true;
-			StartCoroutine( TerminateApp() );
+			PLMsgBoxManager.Instance.StartCoroutine( TerminateApp() );
 
 		}
 

@@ -199,7 +199,7 @@ public class TGArtifactTable : TGTableBase
 							{
 								levelup.EffectValue = 0f;
 								// Bad number text gives 0 here as well.
-								float.TryParse(node2.InnerText == null ? "0" : node2.InnerText, out levelup.EffectValue);
+								float.TryParse(node2.InnerText == null ? "0" : node2.InnerText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out levelup.EffectValue);
 							}else if (node2.Name.Equals("Price"))
 							{
 								Artifact.sLevelup.sPrice price = new Artifact.sLevelup.sPrice();
@@ -211,7 +211,7 @@ public class TGArtifactTable : TGTableBase
 									}else if (node3.Name.Equals("Value"))
 									{
 										price.Value = 0f;
-										float.TryParse(node3.InnerText == null ? "0" : node3.InnerText, out price.Value);
+										float.TryParse(node3.InnerText == null ? "0" : node3.InnerText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out price.Value);
 									}
 								}
 								levelup.Price = price;

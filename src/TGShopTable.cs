@@ -237,9 +237,9 @@ public class TGShopTable : TGTableBase
 							if (subcsvNode.Name.Equals("Quantity"))
 							{
 								subitems.Quantity = 0f;
-								// Float parse uses the current culture, so a value like "0.99"
-								// depends on the device's decimal separator; failure gives 0.
-								float.TryParse(subcsvNode.InnerText == null ? "0":subcsvNode.InnerText, out subitems.Quantity);
+								// The table writes decimals with a dot, whatever the device's
+								// culture; failure gives 0.
+								float.TryParse(subcsvNode.InnerText == null ? "0":subcsvNode.InnerText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out subitems.Quantity);
 							}
 							else if (subcsvNode.Name.Equals("Type"))
 							{

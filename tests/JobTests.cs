@@ -64,6 +64,16 @@ public class JobTests
 		Game.Boot(Game.NewDevice(), prefs);
 		Game.Until(() => Game.Scene == "Main" && PLData.Instance.IsLogin);
 		Assert.Equal("Saved", PLData.Instance.UserName);
+
+		// A saved key that the server rejects brings up the login panel, and a new player can be made.
+		File.WriteAllText(prefs, "AuthKey\tgone\nSID\tgone\n");
+		Game.Boot(Game.NewDevice(), prefs);
+		Game.Until(() => Game.Find("Guest_Login") != null);
+		Game.Run("click Yes_Window", "click Guest_Login");
+		Game.Until(() => Game.Find("SpriteNew(Clone)") != null);
+		Game.Run("click SpriteNew(Clone)", "type SpriteName Anew", "send PLLoginUI OnLogin");
+		Game.Until(() => Game.Scene == "Main" && PLData.Instance.IsLogin);
+		Assert.Equal("Anew", PLData.Instance.UserName);
 	}
 
 	[Fact]
@@ -235,6 +245,14 @@ public class JobTests
 		Assert.Equal("Planet_PvP_Win", Game.Find("Win_Lose").GetComponent<UISprite>().spriteName);
 
 		Game.Run("click Main_Button");
+		Game.Until(() => Game.Scene == "Main");
+
+		// A battle whose end the server turns down also goes home.
+		Game.Run("send PLMainUI OnBattle");
+		Game.Until(() => Game.Scene == "Battle");
+		PLData.Instance.BattleTarget = "{\"id\":999999,\"level\":1,\"name\":\"Gone\"}";
+		Time.timeScale = 20.0f;
+		Game.Run("click Attack_Button");
 		Game.Until(() => Game.Scene == "Main");
 	}
 

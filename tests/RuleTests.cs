@@ -66,6 +66,19 @@ public class RuleTests
 		Assert.Equal(Enums.EngineeringEffect.TimeSpeed, TGMagicshopTable.Instance.GetMagicShop(4).Effect);
 		Assert.Equal(3, TGPvprewardTable.Instance.GetPvPReward(3).RewardStar);
 		Assert.Equal(20, TGPlanetconstTable.Instance.MainConsts.Base.AutoSaveTime);
+
+		// The tables write decimals with a dot, whatever the device's culture.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(0.1f, Populate<TGArtifactTable>().GetArtifact(1).Levelups[0].EffectValue);
+			Assert.Equal(0.99f, Populate<TGShopTable>().m_Shops[0].Price.Quantity);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
@@ -235,12 +248,18 @@ public class RuleTests
 		Assert.Contains("Application.OpenURL market://", Game.Capture(() => Game.Run("click Yes_Window")));
 		Assert.True(Engine.QuitRequested);
 
-		// A hack check closes the game by itself five seconds later.
-		Game.Boot(Game.NewDevice());
-		PLMsgBoxManager.Instance.Show("ERR_CHECK_HACK", PLMsgBox.MsgBoxType.OK);
-		Assert.True(TGWWW.Instance.AuthKeyFailed);
-		Time.timeScale = 20.0f;
-		Game.Until(() => Engine.QuitRequested);
+		// A hack check closes the game by itself five seconds later, whether or not a button is pressed.
+		foreach (bool press in new[] { false, true })
+		{
+			Game.Boot(Game.NewDevice());
+			PLMsgBoxManager.Instance.Show("ERR_CHECK_HACK", PLMsgBox.MsgBoxType.OK);
+			Assert.True(TGWWW.Instance.AuthKeyFailed);
+			if (press)
+				Game.Run("click Yes_Window");
+			Assert.False(Engine.QuitRequested);
+			Time.timeScale = 20.0f;
+			Game.Until(() => Engine.QuitRequested);
+		}
 	}
 
 	[Fact]
