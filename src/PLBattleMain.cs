@@ -122,6 +122,7 @@ public class PLBattleMain : MonoBehaviour
             yield return new WaitForEndOfFrame();
             AccumTime += Time.deltaTime;
         }
+        PlanetObject.transform.localRotation = InEnd;
 
         yield break;
     }

@@ -98,8 +98,8 @@ public class PLObjectMain : MonoBehaviour {
 	IEnumerator RotPlanet( Quaternion InFrom, Quaternion InEnd, float InTime )
 	{
 		float AccumTime = 0.0f;
-		// The lerp factor runs from 0 toward 1; for a 0.5 s turn, Speed is 2. The loop can end
-		// before the factor reaches exactly 1.
+		// The lerp factor runs from 0 toward 1; for a 0.5 s turn, Speed is 2. The last step sets
+		// the target itself.
 		float Speed = 1.0f / InTime;
 
 		while( AccumTime < InTime )
@@ -109,6 +109,7 @@ public class PLObjectMain : MonoBehaviour {
 
 			AccumTime += Time.deltaTime;
 		}
+		PlanetObject.transform.localRotation = InEnd;
 	}
 
 	public void PlayBaseCamp()

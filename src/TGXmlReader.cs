@@ -44,8 +44,9 @@ public static class TGXmlReader
 	public static void writeXml(string filepath, XmlDocument xmlDoc)
 	{
 		// Overwrites an existing file at filepath.
-		StreamWriter sw = File.CreateText(filepath);
-		xmlDoc.Save(sw);
-		sw.Close();
+		using (StreamWriter sw = File.CreateText(filepath))
+		{
+			xmlDoc.Save(sw);
+		}
 	}
 }
