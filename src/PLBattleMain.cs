@@ -57,22 +57,22 @@ public class PLBattleMain : MonoBehaviour
     void Start()
     {
         //적 행성 초기화
-        JsonData sa = JsonMapper.ToObject(PLData.Instance.BattleTarget);
-        JsonData sb = JsonMapper.ToObject(PLData.Instance.BattleTargetBuilding);
-        JsonData sc = JsonMapper.ToObject(PLData.Instance.BattleTargetArtifact);
+        JsonData EnemyData = JsonMapper.ToObject(PLData.Instance.BattleTarget);
+        JsonData EnemyBuildingData = JsonMapper.ToObject(PLData.Instance.BattleTargetBuilding);
+        JsonData EnemyArtifactData = JsonMapper.ToObject(PLData.Instance.BattleTargetArtifact);
 
-        EnemyPlanetLevel = (long)sa["level"];
+        EnemyPlanetLevel = (long)EnemyData["level"];
 
         // This adds PLUtil.BuildingMax entries, and the loop below indexes by table count, so
         // BuildingMax must be at least the table count.
         for (int i = 0; i < PLUtil.BuildingMax; ++i)
         {
-            EnemyBuildingLevel.Add((int)sb["b" + (i + 1)]);
+            EnemyBuildingLevel.Add((int)EnemyBuildingData["b" + (i + 1)]);
         }
 
         for (int i = 0; i < PLUtil.ArtifactMax; ++i)
         {
-            EnemyArtifactLevel.Add((int)sc["a" + (i + 1)]);
+            EnemyArtifactLevel.Add((int)EnemyArtifactData["a" + (i + 1)]);
         }
 
         for (int i = 0; i < TGBuildingsTable.Instance.m_BuildingTables.Count; ++i)
@@ -175,10 +175,10 @@ public class PLBattleMain : MonoBehaviour
     /// </summary>
     IEnumerator BaseCampClick()
     {
-        int intLevel = PLUtil.GetBaseCampIndex(EnemyPlanetLevel);
-        TweenScale.Begin(BaseCamp[intLevel], 0.1f, BaseCampScale[intLevel] * 1.1f).animationCurve = PLData.Instance.PopupCurve;
+        int BaseCampIndex = PLUtil.GetBaseCampIndex(EnemyPlanetLevel);
+        TweenScale.Begin(BaseCamp[BaseCampIndex], 0.1f, BaseCampScale[BaseCampIndex] * 1.1f).animationCurve = PLData.Instance.PopupCurve;
         yield return new WaitForSeconds(0.1f);
-        TweenScale.Begin(BaseCamp[intLevel], 0.1f, BaseCampScale[intLevel]).animationCurve = PLData.Instance.PopupCurve;
+        TweenScale.Begin(BaseCamp[BaseCampIndex], 0.1f, BaseCampScale[BaseCampIndex]).animationCurve = PLData.Instance.PopupCurve;
 
         yield break;
     }

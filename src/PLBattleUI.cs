@@ -209,7 +209,7 @@ public class PLBattleUI : MonoBehaviour
 
         string EnemyName = (string)EnemyData["name"];
         long Level = (long)EnemyData["level"];
-        double BuildingPower = GetEnemyPower(EnemyData, EnemyBuildingData);
+        double EnemyPower = GetEnemyPower(EnemyData, EnemyBuildingData);
 
         if(OnStartBattle)
         {
@@ -224,7 +224,7 @@ public class PLBattleUI : MonoBehaviour
         
         if(OnStartBattle)
         {
-            LabelEnemyBattle.text = PLUtil.GetABCString(BuildingPower);
+            LabelEnemyBattle.text = PLUtil.GetABCString(EnemyPower);
         }
         else
         {

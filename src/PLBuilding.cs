@@ -55,16 +55,16 @@ public class PLBuilding : MonoBehaviour
     }
 
     /// <summary>
-    /// InLevel is used as the building index here. The stored level selects the table row.
+    /// InIndex is the building index; its stored level selects the Levelups row.
     /// </summary>
-    public double GetBuildingProduct(int InLevel)
+    public double GetBuildingProduct(int InIndex)
     {
-        int Level = _BuildingLevel[InLevel];
+        int Level = _BuildingLevel[InIndex];
 
         if (Level == 0)
             return 0.0d;
 
-        TGBuildingsTable.BuildingTable BuildingTable = TGBuildingsTable.Instance.m_BuildingTables[InLevel];
+        TGBuildingsTable.BuildingTable BuildingTable = TGBuildingsTable.Instance.m_BuildingTables[InIndex];
         return double.Parse(BuildingTable.Levelups[Level - 1].Product);
     }
 

@@ -25,7 +25,6 @@ public class PLGameMain : MonoBehaviour
     IEnumerator AutoClick()
     {
         _LastSkillTime = System.DateTime.Now;
-        float StartTime = Time.realtimeSinceStartup;
         
         while (true)
         {
